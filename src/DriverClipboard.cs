@@ -19,7 +19,7 @@ using S1API.Map;
 using S1API.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using HarmonyPatch = HarmonyLib.HarmonyPatchAttribute;
+using HarmonyPatch = HarmonyLib.HarmonyPatch;
 
 namespace CartelLogistics;
 

@@ -29,3 +29,13 @@ sealed class Route
     public string? MigrationNote { get; set; }
     public bool Enabled { get; set; } = true;
 }
+
+enum Role { Driver, Soldier }
+
+/// <summary>A placed storage of a property; Id is the buildable item's GUID.</summary>
+sealed record Stash(string Id, Il2CppScheduleOne.Property.Property Property, Il2CppScheduleOne.Storage.StorageEntity Storage);
+
+/// <summary>Endpoint kinds of version 1 routes, read only to convert them.</summary>
+enum DestinationKind { Dealer, Storage, Laundry }
+
+enum IncidentKind { Raid, Ambush }
