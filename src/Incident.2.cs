@@ -294,6 +294,19 @@ internal sealed partial class Incident
         else goon.Movement.Stop();
     }
 
+    /// <summary>
+    /// Sends the goon at the target through the game's attack, unless its combat already holds
+    /// that target. False when the target cannot be fought now, so the next candidate is tried.
+    /// </summary>
+    private static bool Target(CartelGoon goon, GameObject target)
+    {
+        var targetable = target.GetComponent<Il2CppScheduleOne.Combat.ICombatTargetable>();
+        var combat = goon.Behaviour?.CombatBehaviour;
+        if (targetable is not { IsCurrentlyTargetable: true } || combat == null) return false;
+        if (!combat.Active || combat.Target != targetable) goon.AttackEntity(targetable);
+        return combat.Active && combat.Target == targetable;
+    }
+
     private void DirectGuards(Action<Employee, CartelGoon> defend)
     {
         foreach (var guard in _guards.Where(World.CanWork))
