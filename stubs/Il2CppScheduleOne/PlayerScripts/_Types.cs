@@ -2,5 +2,5 @@
 // Members live in the partial files beside this one.
 namespace Il2CppScheduleOne.PlayerScripts
 {
-    public partial class Player : Il2CppFishNet.Object.NetworkBehaviour { }
+    public partial class Player : Il2CppFishNet.Object.NetworkBehaviour, Il2CppScheduleOne.Combat.ICombatTargetable { }
 }
