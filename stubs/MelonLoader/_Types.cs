@@ -7,7 +7,7 @@ namespace MelonLoader
     public partial class MelonLogger { }
     public static partial class MelonPreferences { }
     public partial class MelonPreferences_Category { }
-    public partial class MelonPreferences_Entry { }
+    public abstract partial class MelonPreferences_Entry { }
     public partial class MelonPreferences_Entry<T> : MelonPreferences_Entry { }
     public partial class MelonInfoAttribute : System.Attribute { }
     public partial class MelonGameAttribute : System.Attribute { }

@@ -30,7 +30,8 @@ namespace UnityEngine
 
         public bool activeInHierarchy => !destroyed && _active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
-        public Scene scene => new(destroyed ? 0 : 1);
+        // Live objects are in the active scene; destroyed objects and assets (see Resources.Register) in none.
+        public Scene scene => new(destroyed || !Live.Contains(this) ? 0 : SceneManager.ActiveSceneHandle);
 
         public void SetActive(bool value) => _active = value;
 

@@ -2,5 +2,6 @@
 // Members live in the partial files beside this one.
 namespace S1API.Console
 {
-    public partial class BaseConsoleCommand { }
+    public abstract partial class BaseConsoleCommand { }
+    public static partial class ConsoleCommands { }
 }

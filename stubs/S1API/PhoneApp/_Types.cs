@@ -2,6 +2,6 @@
 // Members live in the partial files beside this one.
 namespace S1API.PhoneApp
 {
-    public partial class PhoneApp { }
+    public abstract partial class PhoneApp { }
     public partial class ExitAction { }
 }

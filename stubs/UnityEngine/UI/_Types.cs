@@ -4,10 +4,10 @@ namespace UnityEngine.UI
 {
     public partial class Graphic : UnityEngine.MonoBehaviour { }
     public partial class MaskableGraphic : Graphic { }
-    public partial class Image : MaskableGraphic { }
+    public partial class Image : MaskableGraphic { public enum Type { Simple, Sliced, Tiled, Filled } }
     public partial class Text : MaskableGraphic { }
     public partial class Selectable : UnityEngine.MonoBehaviour { }
-    public partial class Button : Selectable { }
+    public partial class Button : Selectable { public partial class ButtonClickedEvent : UnityEngine.Events.UnityEvent { } }
     public partial struct ColorBlock { }
     public partial class RectMask2D : UnityEngine.MonoBehaviour { }
     public partial class LayoutGroup : UnityEngine.MonoBehaviour { }

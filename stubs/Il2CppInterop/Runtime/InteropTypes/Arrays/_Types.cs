@@ -2,5 +2,5 @@
 // Members live in the partial files beside this one.
 namespace Il2CppInterop.Runtime.InteropTypes.Arrays
 {
-    public partial class Il2CppReferenceArray<T> { }
+    public partial class Il2CppReferenceArray<T> : System.Collections.Generic.IEnumerable<T> { }
 }

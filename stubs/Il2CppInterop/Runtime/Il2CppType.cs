@@ -1,0 +1,10 @@
+// Stand-in for Il2CppInterop's Il2CppType: the runtime type object of a managed type.
+using System;
+
+namespace Il2CppInterop.Runtime
+{
+    public static partial class Il2CppType
+    {
+        public static Type Of<T>() => typeof(T);
+    }
+}
