@@ -3,8 +3,8 @@
 namespace Il2CppScheduleOne.Employees
 {
     public partial class Employee : Il2CppScheduleOne.NPCs.NPC { }
-    public partial class Packager : Employee { }
-    public partial class Cleaner : Employee { }
+    public partial class Packager : Employee, Il2CppScheduleOne.Management.IConfigurable { }
+    public partial class Cleaner : Employee, Il2CppScheduleOne.Management.IConfigurable { }
     public partial class EmployeeHome : UnityEngine.MonoBehaviour { }
     public partial class EmployeeManager : Il2CppScheduleOne.DevUtilities.NetworkSingleton<EmployeeManager> { }
     public enum EEmployeeType { Botanist, Handler, Chemist, Cleaner }

@@ -2,7 +2,7 @@
 // Members live in the partial files beside this one.
 namespace Il2CppScheduleOne.NPCs
 {
-    public partial class NPC : Il2CppFishNet.Object.NetworkBehaviour { }
+    public partial class NPC : Il2CppFishNet.Object.NetworkBehaviour, Il2CppScheduleOne.Combat.ICombatTargetable { }
     public partial class NPCHealth : Il2CppFishNet.Object.NetworkBehaviour { }
     public partial class NPCMovement : Il2CppFishNet.Object.NetworkBehaviour { }
     public partial class NPCInventory : Il2CppFishNet.Object.NetworkBehaviour { }

@@ -4,4 +4,5 @@ namespace S1API.Cartel
 {
     public partial class Cartel { }
     public partial class GoonPool { }
+    public partial class SpawnedGoon { }
 }
