@@ -90,7 +90,7 @@ internal sealed class Convoy
         _trunkAccess = van.Storage.AccessSettings;
         _vanPointer = van.Pointer;
         _driverPointer = driver.Pointer;
-        _escortPointer = escort?.Pointer ?? nint.Zero;
+        _escortPointer = escort?.Pointer ?? IntPtr.Zero;
         _originalRoadPreference = van.Agent.Flags.UseRoads;
         _originalTrafficPreference = van.Agent.Flags.IgnoreTrafficLights;
         WalkToVan(driver);

@@ -8,8 +8,8 @@ namespace Il2CppScheduleOne.Management
         EConfigurableType ConfigurableType { get; }
     }
     public partial class EntityConfiguration : Il2CppInterop.Runtime.InteropTypes.Il2CppObjectBase { }
-    public partial class PackagerConfiguration : EntityConfiguration { public Il2CppScheduleOne.Employees.Packager packager; }
-    public partial class CleanerConfiguration : EntityConfiguration { public Il2CppScheduleOne.Employees.Cleaner cleaner; }
+    public partial class PackagerConfiguration : EntityConfiguration { public Il2CppScheduleOne.Employees.Employee packager; }
+    public partial class CleanerConfiguration : EntityConfiguration { public Il2CppScheduleOne.Employees.Employee cleaner; }
     public enum EConfigurableType { Pot, PackagingStation, Botanist, Packager, Chemist, Cleaner }
     public static partial class ConfigurableType { }
     public partial class AdvancedTransitRoute { }
