@@ -56,7 +56,13 @@ namespace MelonLoader
             Mod.OnUpdate();
         }
 
-        public void UnloadScene(string sceneName) => Mod.OnSceneWasUnloaded(-1, sceneName);
+        // Unloading a scene destroys every object in it, then tells the mod.
+        public void UnloadScene(string sceneName)
+        {
+            foreach (var gameObject in GameObject.Live.Where(gameObject => gameObject.transform.parent == null).ToArray())
+                UnityEngine.Object.Destroy(gameObject);
+            Mod.OnSceneWasUnloaded(-1, sceneName);
+        }
 
         public void Quit() => Mod.OnDeinitializeMelon();
     }
