@@ -196,4 +196,24 @@ internal sealed class Game : IDisposable
         Host.Quit();
         try { Directory.Delete(SaveFolder, true); } catch (IOException) { }
     }
+
+    /// <summary>Quits this game and starts the next on the same save folder and preferences file.</summary>
+    public Game Restart()
+    {
+        Host.UnloadScene("Main");
+        Host.Quit();
+        return new Game(saveFolder: SaveFolder);
+    }
+
+    /// <summary>What the action writes to the console, where the MelonLoader log goes.</summary>
+    public static string Log(Action action)
+    {
+        var (output, error) = (Console.Out, Console.Error);
+        var log = new StringWriter();
+        Console.SetOut(log);
+        Console.SetError(log);
+        try { action(); }
+        finally { Console.SetOut(output); Console.SetError(error); }
+        return log.ToString();
+    }
 }
