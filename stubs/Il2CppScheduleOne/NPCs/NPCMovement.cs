@@ -17,12 +17,15 @@ namespace Il2CppScheduleOne.NPCs
             transform.position = position;
         }
 
+        // Set by a run when the NPC's way is blocked: it keeps its destination but stays put.
+        public bool Blocked;
+
         // An NPC seated in a vehicle does not walk.
         public void SetDestination(Vector3 position)
         {
             if (GetComponent<NPC>() is { IsInVehicle: true }) return;
             CurrentDestination = position;
-            transform.position = position;
+            if (!Blocked) transform.position = position;
         }
 
         public void Stop() => CurrentDestination = null;
