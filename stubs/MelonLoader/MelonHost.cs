@@ -54,13 +54,14 @@ namespace MelonLoader
             Il2CppScheduleOne.NPCs.NPCManager.Tick();
             foreach (var vehicle in UnityEngine.Object.FindObjectsOfType<Il2CppScheduleOne.Vehicles.LandVehicle>()) vehicle.UpdatePhysics();
             Mod.OnUpdate();
+            UnityEngine.Object.DestroyPending();
         }
 
         // Unloading a scene destroys every object in it, then tells the mod.
         public void UnloadScene(string sceneName)
         {
             foreach (var gameObject in GameObject.Live.Where(gameObject => gameObject.transform.parent == null).ToArray())
-                UnityEngine.Object.Destroy(gameObject);
+                UnityEngine.Object.DestroyImmediate(gameObject);
             Mod.OnSceneWasUnloaded(-1, sceneName);
         }
 

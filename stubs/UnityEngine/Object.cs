@@ -31,7 +31,22 @@ namespace UnityEngine
 
         public static bool operator !=(Object left, Object right) => !(left == right);
 
+        private static readonly List<Object> Pending = new();
+
+        // As in Unity, the object goes at the end of the frame.
         public static void Destroy(Object target)
+        {
+            if (!IsNull(target)) Pending.Add(target);
+        }
+
+        internal static void DestroyPending()
+        {
+            var pending = Pending.ToArray();
+            Pending.Clear();
+            foreach (var target in pending) DestroyImmediate(target);
+        }
+
+        public static void DestroyImmediate(Object target)
         {
             if (IsNull(target)) return;
             switch (target)

@@ -131,6 +131,7 @@ public class ClipboardTests
         game.Hire(Role.Driver, house);
         game.Hire(Role.Soldier, house);
         Assert.Equal("Clipboard check passed. Native Driver vehicle and parking pickers and Soldier duty and equipment rack pickers responded.", Diagnostics.CheckClipboard());
+        game.Frames(1);
         Assert.Equal(0, game.Management.PanelContainer.childCount);
     }
 
@@ -139,7 +140,9 @@ public class ClipboardTests
         var list = new Il2CppSystem.Collections.Generic.List<IConfigurable>();
         foreach (var configurable in selection) list.Add((IConfigurable)configurable);
         game.Management.Select(list);
-        return game.Management.CurrentPanel.transform.Find(DriverClipboard.ContentName);
+        // An editor replaced in this frame stays, inactive, until the frame ends.
+        return Enumerable.Cast<Transform>(game.Management.CurrentPanel.transform)
+            .SingleOrDefault(child => child.gameObject.activeSelf && child.gameObject.name == DriverClipboard.ContentName);
     }
 
     static string[] Texts(Transform editor) =>

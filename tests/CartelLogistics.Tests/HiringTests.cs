@@ -138,7 +138,7 @@ public class HiringTests
         Assert.Equal("Cleaning", cleaner.CurrentTask);
         Assert.Single(soldier.Trash);
         // The shared locker is gone: the cleaner waits outside, the patrolling soldier does not.
-        UnityEngine.Object.Destroy(soldier.Home.gameObject);
+        UnityEngine.Object.DestroyImmediate(soldier.Home.gameObject);
         game.Frames(1);
         Assert.True(cleaner.WaitingOutside);
         Assert.False(soldier.WaitingOutside);

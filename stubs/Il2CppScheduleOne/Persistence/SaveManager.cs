@@ -1,5 +1,5 @@
 // Stand-in for the game's save: Save writes the contents of the player's vehicles while IsSaving,
-// then fires onSaveComplete unless SaveError is set.
+// then fires onSaveComplete; SaveError tells a failed save.
 using Il2CppScheduleOne.DevUtilities;
 using Il2CppScheduleOne.Vehicles;
 using UnityEngine.Events;
@@ -8,7 +8,7 @@ namespace Il2CppScheduleOne.Persistence
 {
     public partial class SaveManager
     {
-        // Set by a run to make the save fail.
+        // Set by a run: the save failed.
         public static bool SaveError;
 
         public bool IsSaving;
@@ -25,7 +25,7 @@ namespace Il2CppScheduleOne.Persistence
                         if (vehicle != null) vehicle.SaveContents();
             }
             finally { IsSaving = false; }
-            if (!SaveError) onSaveComplete.Invoke();
+            onSaveComplete.Invoke();
         }
     }
 }

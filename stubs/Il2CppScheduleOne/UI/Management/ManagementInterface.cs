@@ -47,15 +47,18 @@ namespace Il2CppScheduleOne.UI.Management
         // The clipboard flow: opens the panel for a selection of one type and binds it.
         public void Select(Il2CppSystem.Collections.Generic.List<IConfigurable> selection)
         {
-            ClosePanel();
             SelectionInfo.Set(selection);
-            if (selection == null || selection.Count == 0) return;
-            var type = selection[0].ConfigurableType;
-            if (selection.Any(configurable => configurable.ConfigurableType != type)) return;
-            var prefab = GetConfigPanelPrefab(type);
-            if (prefab == null) return;
-            var panel = Object.Instantiate(prefab, PanelContainer);
-            panel.gameObject.SetActive(true);
+            var type = selection?.Count > 0 ? selection[0].ConfigurableType : default;
+            var prefab = selection?.Count > 0 && selection.All(configurable => configurable.ConfigurableType == type) ? GetConfigPanelPrefab(type) : null;
+            // The open panel of the same type is bound again; another type gets a new panel.
+            var panel = CurrentPanel != null && prefab != null && CurrentPanel.GetType() == prefab.GetType() ? CurrentPanel : null;
+            if (panel == null)
+            {
+                ClosePanel();
+                if (prefab == null) return;
+                panel = Object.Instantiate(prefab, PanelContainer);
+                panel.gameObject.SetActive(true);
+            }
             var configurations = new Il2CppSystem.Collections.Generic.List<EntityConfiguration>();
             foreach (var configurable in selection) configurations.Add(configurable.Configuration);
             CurrentPanel = panel;
