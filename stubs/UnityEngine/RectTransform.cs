@@ -67,27 +67,6 @@ namespace UnityEngine
             }
         }
 
-        // Sets the size along one axis (0 = x, 1 = y) under the current anchors, keeping the pivot in place.
-        internal void SetSize(int axis, float size)
-        {
-            var span = parent is RectTransform owner
-                ? (axis == 0 ? owner.rect.width * (_anchorMax.x - _anchorMin.x) : owner.rect.height * (_anchorMax.y - _anchorMin.y))
-                : 0f;
-            if (axis == 0) _sizeDelta.x = size - span;
-            else _sizeDelta.y = size - span;
-            Refresh();
-        }
-
-        // Places this rect at a point anchor in the parent's upper-left corner: left and top are the
-        // distances of its edges from that corner.
-        internal void SetFromTopLeft(float left, float top, float width, float height)
-        {
-            _anchorMin = _anchorMax = new Vector2(0f, 1f);
-            _sizeDelta = new Vector2(width, height);
-            _anchoredPosition = new Vector2(left + width * _pivot.x, -(top + height * (1f - _pivot.y)));
-            Refresh();
-        }
-
         // Moves this rect's pivot to where the parent's rect and the anchors put it, then does the
         // same for the RectTransforms below it. UI elements carry no rotation of their own.
         internal void Refresh()
