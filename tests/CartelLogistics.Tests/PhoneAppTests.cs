@@ -65,6 +65,9 @@ public class PhoneAppTests
         var summary = Assert.Single(Texts(game, "Status"));
         Assert.Contains(summary, new[] { "8 checks passed, 1 skipped. Details in MelonLoader.", "9 checks passed, 0 skipped. Details in MelonLoader." });
         Assert.Contains(summary, Game.Log(() => Assert.True(ConsoleCommands.Run("clcheck"))));
+        Assert.True(Button(game, "Test controls", "Test clipboard").Click());
+        Assert.StartsWith("Clipboard check passed.", Assert.Single(Texts(game, "Status")));
+        Assert.Equal((48, 48), (game.Host.Apps[0].Icon.texture.width, game.Host.Apps[0].Icon.texture.height));
     }
 
     [Fact]
