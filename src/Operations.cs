@@ -224,11 +224,11 @@ sealed class Operations
             return;
         }
         Employee? escort = route.EscortId == null ? null : World.FindStaff(route.EscortId, Role.Soldier);
+        if (!SoldierCanRide(escort)) escort = null;
         // With no usable named escort, a Soldier guarding this Driver rides along instead.
         escort ??= Data.Soldiers.Where(order => order.TargetId == driver.ID)
             .Select(order => World.FindStaff(order.SoldierId, Role.Soldier))
             .FirstOrDefault(soldier => SoldierCanRide(soldier));
-        if (!SoldierCanRide(escort)) escort = null;
         // After the pattern match, the explicit != null also catches a destroyed Unity object,
         // which the `is` pattern alone misses.
         if (escort != null && _soldiers.IsRestocking(escort) && van.CurrentParkingLot is { } lot && lot != null &&

@@ -104,6 +104,22 @@ public class RouteTests
     }
 
     [Fact]
+    public void ABodyguardOfTheDriverRidesAlongWhenTheNamedEscortCannot()
+    {
+        using var game = new Game();
+        var (driver, van, a, _) = Setup(game);
+        var named = game.Hire(Role.Soldier, a);
+        var guard = game.Hire(Role.Soldier, a);
+        named.PaidForToday = false;
+        game.Operations.ConfigureSoldier(guard.ID, driver.ID, null);
+        var route = Drive(game, driver, van, "A", "B");
+        route.EscortId = named.ID;
+
+        game.FramesUntil(() => game.Operations.Status(route) == "Driving to B · Parking 1");
+        Assert.Contains(guard.Pointer, Convoy.CrewInTransit);
+    }
+
+    [Fact]
     public void AnOccupiedLotIsWaitedForThenSkipped()
     {
         using var game = new Game();
