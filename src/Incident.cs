@@ -12,7 +12,7 @@ using Vector3 = UnityEngine.Vector3;
 
 namespace CartelLogistics;
 
-internal sealed partial class Incident
+internal sealed class Incident
 {
     private const float LootRange = 9f;
     private readonly Vector3 _position;
