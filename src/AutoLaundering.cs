@@ -41,7 +41,7 @@ internal sealed class AutoLaundering
 /// </summary>
 internal sealed class MoreBusinessBridge
 {
-    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+    const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
     readonly FieldInfo _enabled, _saveKey, _days, _shops, _operations, _shopId, _name, _capacity;
     readonly MethodInfo _owns, _laundering;
     readonly FieldInfo _opShop, _opAmount, _opDue, _opStart;
@@ -53,8 +53,8 @@ internal sealed class MoreBusinessBridge
     /// </summary>
     MoreBusinessBridge(Type mod)
     {
-        var shop = mod.GetNestedType("Shop", Fields) ?? throw new MissingMemberException(mod.Name, "Shop");
-        _opType = mod.GetNestedType("Op", Fields) ?? throw new MissingMemberException(mod.Name, "Op");
+        var shop = mod.GetNestedType("Shop", Members) ?? throw new MissingMemberException(mod.Name, "Shop");
+        _opType = mod.GetNestedType("Op", Members) ?? throw new MissingMemberException(mod.Name, "Op");
         _enabled = RequireField(mod, "_enabled"); _saveKey = RequireField(mod, "_saveKey"); _days = RequireField(mod, "_launderDays");
         _shops = RequireField(mod, "Shops"); _operations = RequireField(mod, "Ops");
         _shopId = RequireField(shop, "Id"); _name = RequireField(shop, "Name"); _capacity = RequireField(shop, "Capacity");
@@ -106,10 +106,10 @@ internal sealed class MoreBusinessBridge
         _opDue.SetValue(op, (int)_currentDay.Invoke(null, null) + delay); _opStart.SetValue(op, World.Minute);
         ((System.Collections.IList)_operations.GetValue(null)).Add(op);
     }
-    static FieldInfo RequireField(Type type, string name) => type.GetField(name, Fields) ?? throw new MissingMemberException(type.FullName, name);
+    static FieldInfo RequireField(Type type, string name) => type.GetField(name, Members) ?? throw new MissingMemberException(type.FullName, name);
     static MethodInfo RequireMethod(Type type, string name, Type returns, params Type[] arguments)
     {
-        var method = type.GetMethod(name, Fields, null, arguments, null);
+        var method = type.GetMethod(name, Members, null, arguments, null);
         // A missing method gives null, which never equals the expected return type, so it throws
         // as well.
         if (method?.ReturnType != returns) throw new MissingMethodException(type.FullName, name);

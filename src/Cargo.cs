@@ -55,9 +55,9 @@ internal static partial class Cargo
                 var originalToItem = to.ItemInstance;
                 // Snapshot of the destination's contents, used to undo a partial or failed add.
                 var original = originalToItem != null ? Copy(originalToItem, originalToItem.Quantity) : null;
-                int addedWholeItems = to.Quantity;
+                int quantityBefore = to.Quantity;
                 to.AddItem(Copy(item, quantity), false);
-                int addedQuantity = to.Quantity - addedWholeItems;
+                int addedQuantity = to.Quantity - quantityBefore;
                 // The destination took a different amount than planned, so it is restored when
                 // anything landed. The source is left untouched, and the next destination is
                 // tried.

@@ -69,7 +69,7 @@ internal sealed class Convoy
     /// True when in the destination lot, or within 14 units of Stop and slower than 12 km/h.
     /// </summary>
     public bool Arrived => (Destination.Parking != null && Van.CurrentParkingLot == Destination.Parking)
-        || (Vector3.Distance(Van.transform.position, Stop) <= StalledSeconds && Mathf.Abs(Van.Speed_Kmh) < 12f);
+        || (Vector3.Distance(Van.transform.position, Stop) <= 14f && Mathf.Abs(Van.Speed_Kmh) < 12f);
     public bool DriverAtVan => Driver.CurrentVehicle == Van || Vector3.Distance(Driver.transform.position, Van.transform.position) <= 5.5f;
     public bool NavigationFailed { get; private set; }
     public bool Recovering => _recoveryStep > 0 && !NavigationFailed;
@@ -144,7 +144,7 @@ internal sealed class Convoy
         _lastProgressPosition = Van.transform.position;
         var settings = new Il2CppScheduleOne.Vehicles.AI.NavigationSettings
         {
-            ensureProximityToGraph = checkProximity && DriverRoutes.TrySnapToVehicleGraph(Van.transform.position, StalledSeconds, out _),
+            ensureProximityToGraph = checkProximity && DriverRoutes.TrySnapToVehicleGraph(Van.transform.position, 14f, out _),
             teleportToGraphIfCalculationFails = false
         };
         // Graph proximity is enforced only when leaving a lot within 14 units of the graph.
@@ -416,7 +416,7 @@ internal sealed class Convoy
     {
         Leave(Driver);
         // Leave accepts null.
-        Leave(Escort!);
+        Leave(Escort);
     }
 
     private void Leave(Employee? employee)

@@ -85,8 +85,8 @@ internal static class ConvoyRoadRecovery
         pose = default;
         // Ground is probed ahead of and behind the sample along forward, at least 0.5 apart. A
         // height step over 0.85 between the two rejects the spot.
-        var side = forward * Mathf.Max(0.5f, half.z * 0.65f);
-        if (!TryGround(sample, out var front) || !TryGround(sample + side, out var left) || !TryGround(sample - side, out var right) || Mathf.Abs(left.point.y - right.point.y) > 0.85f) return false;
+        var step = forward * Mathf.Max(0.5f, half.z * 0.65f);
+        if (!TryGround(sample, out var front) || !TryGround(sample + step, out var ahead) || !TryGround(sample - step, out var behind) || Mathf.Abs(ahead.point.y - behind.point.y) > 0.85f) return false;
         var rotation = Quaternion.LookRotation(Vector3.ProjectOnPlane(forward, front.normal), front.normal);
         var lift = Mathf.Clamp(half.y - center.y, 0.25f, 0.85f);
         var position = front.point + front.normal * lift;

@@ -229,7 +229,7 @@ internal static class DriverClipboard
         /// <summary>
         /// This caps the page size of every list, choice pages included, not just route stops.
         /// </summary>
-        private const int MaxVisibleStops = 4;
+        private const int MaxPageSize = 4;
 
         private readonly RectTransform _root;
         private readonly TextMeshProUGUI _font;
@@ -277,8 +277,8 @@ internal static class DriverClipboard
             // is about 44.9, so the row stays 33.
             _row = Mathf.Min(Mathf.Clamp(_font.fontSize * 1.65f, 22f, 44f), Mathf.Max(18f, (areaRect.height - gap) / 7f));
             // Five rows are kept for the header, controls, pagination and status. (400 - 86 - 165)
-            // / 33 is 4.5, so the page holds 4 items, clamped to 1 through MaxVisibleStops.
-            _pageSize = Mathf.Clamp(Mathf.FloorToInt((areaRect.height - gap - _row * 5f) / _row), 1, MaxVisibleStops);
+            // / 33 is 4.5, so the page holds 4 items, clamped to 1 through MaxPageSize.
+            _pageSize = Mathf.Clamp(Mathf.FloorToInt((areaRect.height - gap - _row * 5f) / _row), 1, MaxPageSize);
             _root = CreateRect(panel, ContentName);
             // ignoreLayout keeps any layout group on the panel from moving the root. The root
             // stretches over the panel minus the insets.

@@ -101,7 +101,7 @@ internal static class SoldierArsenal
         if (ranged == null) return null;
         var carried = AmmoSlots(inventory, ranged.AmmoId).Sum(CountRounds);
         // With a magazine size of 12 the target is 12 rounds. With a size of 2 it is 4.
-        var want = Math.Max(4, ranged!.Ranged!.MagazineSize);
+        var want = Math.Max(4, ranged.Ranged!.MagazineSize);
         return carried >= want ? null : AmmoSlots(rack, ranged.AmmoId)
             .FirstOrDefault(slot => CanReceiveOne(slot, inventory) != null);
     }
@@ -146,15 +146,15 @@ internal static class SoldierArsenal
             return false;
         }
 
-        int previousSource = source.Quantity - 1;
+        int expectedSource = source.Quantity - 1;
         // The finally block restores the target even when SetQuantity throws, so the moved item is
         // never duplicated.
-        try { source.SetQuantity(previousSource); }
+        try { source.SetQuantity(expectedSource); }
         finally
         {
-            if (source.Quantity != previousSource) target.SetStoredItem(old);
+            if (source.Quantity != expectedSource) target.SetStoredItem(old);
         }
-        return source.Quantity == previousSource;
+        return source.Quantity == expectedSource;
     }
 
     /// <summary>Spends one round for the carried ranged weapon with the given asset path: from a
@@ -237,15 +237,15 @@ internal static class SoldierArsenal
         foreach (var slot in slots)
         {
             var item = slot?.ItemInstance;
-            var meleeItem = item?.Definition?.Equippable?.TryCast<Equippable_Viewmodel>();
-            if (meleeItem == null) continue;
-            var ranged = meleeItem.TryCast<Equippable_RangedWeapon>();
+            var equippable = item?.Definition?.Equippable?.TryCast<Equippable_Viewmodel>();
+            if (equippable == null) continue;
+            var ranged = equippable.TryCast<Equippable_RangedWeapon>();
             AvatarWeapon? asset = ranged != null
-                ? meleeItem.AvatarEquippable?.TryCast<AvatarRangedWeapon>()
-                : meleeItem.AvatarEquippable?.TryCast<AvatarMeleeWeapon>();
+                ? equippable.AvatarEquippable?.TryCast<AvatarRangedWeapon>()
+                : equippable.AvatarEquippable?.TryCast<AvatarMeleeWeapon>();
             // A melee item without its own avatar weapon falls back to the baton. Weapons without
             // an asset path are never returned.
-            if (asset == null && ranged == null && meleeItem.TryCast<Equippable_MeleeWeapon>() != null)
+            if (asset == null && ranged == null && equippable.TryCast<Equippable_MeleeWeapon>() != null)
                 asset = NpcClub();
             if (asset != null && !string.IsNullOrEmpty(asset.AssetPath)) yield return new Weapon(slot, asset, ranged);
         }

@@ -110,7 +110,7 @@ internal sealed class SoldierDuty
         var property = soldier.AssignedProperty;
         foreach (var candidate in NPCManager.NPCRegistry)
         {
-            if (candidate == null || !candidate.IsSpawned || !candidate.IsConscious || candidate == (NPC)soldier) continue;
+            if (candidate == null || !candidate.IsSpawned || !candidate.IsConscious || candidate == soldier) continue;
             var range = (soldier.transform.position - candidate.transform.position).sqrMagnitude;
             if (range >= bestRange) continue;
             var target = candidate.Behaviour?.CombatBehaviour?.Target;
@@ -297,8 +297,8 @@ internal sealed class SoldierDuty
             var inventory = Soldier.Inventory?.ItemSlots;
             // Without the rack or an inventory there is nothing to restock.
             if (stash is null || inventory is null) return false;
-            var weaponSlot = SoldierArsenal.FindRestockSlot(stash.Storage.ItemSlots, inventory);
-            if (weaponSlot is null)
+            var restockSlot = SoldierArsenal.FindRestockSlot(stash.Storage.ItemSlots, inventory);
+            if (restockSlot is null)
             {
                 _supplyRack = null;
                 return false;
@@ -326,7 +326,7 @@ internal sealed class SoldierDuty
                 HoldPosition();
                 // Move one item, then return to duty. A failed move waits out a grace period so
                 // the rack cannot pull a soldier away from his post every few seconds.
-                if (!SoldierArsenal.TryMoveOne(weaponSlot, inventory))
+                if (!SoldierArsenal.TryMoveOne(restockSlot, inventory))
                 {
                     _supplyRack = null;
                     _supplyRetryAt = Time.time + 20F;
@@ -357,7 +357,7 @@ internal sealed class SoldierDuty
                 && vehicle.CurrentPlayerOccupancy + vehicle.OccupantNPCs.Count(occupant => occupant != null) < vehicle.Capacity)
             {
                 HoldPosition();
-                Soldier.EnterVehicle(null!, vehicle);
+                Soldier.EnterVehicle(null, vehicle);
                 // Remember the seat only if boarding actually took effect.
                 if (Soldier.CurrentVehicle == vehicle) _passengerVehicle = vehicle;
                 return;
@@ -409,9 +409,9 @@ internal sealed class SoldierDuty
             // Add returns true only when the pointer was not registered yet, and only then is idle
             // turned off. If he is already registered and has no pending destination, there is
             // nothing to stop.
-            var wasMoving = MovingSoldiers.Add(_pointer);
-            if (!wasMoving && _destination is null) return;
-            if (wasMoving) Soldier.SetIdle(false);
+            var added = MovingSoldiers.Add(_pointer);
+            if (!added && _destination is null) return;
+            if (added) Soldier.SetIdle(false);
             Soldier.Movement.Stop();
             _destination = null;
         }
