@@ -34,8 +34,7 @@ public sealed class CartelLogisticsMod : MelonMod
         _nextTick = Time.unscaledTime + 0.5f;
         try
         {
-            var selection = LogisticsPhoneApp.Active;
-            selection?.UpdateAuthority();
+            LogisticsPhoneApp.Active?.UpdateAuthority();
             var load = Singleton<LoadManager>.InstanceExists ? Singleton<LoadManager>.Instance : null;
             if (!InstanceFinder.IsHost && load is { IsGameLoaded: true, IsLoading: false } &&
                 Player.Local != null)

@@ -47,12 +47,12 @@ internal static class Diagnostics
         {
             // Every roll from 0 to 99 is used once, so the expected counts below are exact: 8
             // shotgun, 19 revolver and 73 M1911, which add up to 100.
-            string[] repeated = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 100), roll => RaiderLoadout.Choose(100, 8, 0, roll)));
+            string[] loadouts = Enumerable.Range(0, 100).Select(roll => RaiderLoadout.Choose(100, 8, 0, roll)).ToArray();
             return RaiderLoadout.Choose(0, 100, 0, 0) == null
                 && RaiderLoadout.Choose(100, 100, 99, 99) == EquippablePath.PumpShotgun.ToString()
-                && System.Linq.Enumerable.Count(repeated, path => path == EquippablePath.PumpShotgun.ToString()) == 8
-                && System.Linq.Enumerable.Count(repeated, path => path == EquippablePath.Revolver.ToString()) == 19
-                && System.Linq.Enumerable.Count(repeated, path => path == EquippablePath.M1911.ToString()) == 73;
+                && loadouts.Count(path => path == EquippablePath.PumpShotgun.ToString()) == 8
+                && loadouts.Count(path => path == EquippablePath.Revolver.ToString()) == 19
+                && loadouts.Count(path => path == EquippablePath.M1911.ToString()) == 73;
         });
         // The three checks in the other branch count as skipped here, so this number has to change
         // when checks are added there.
@@ -116,8 +116,8 @@ internal static class Diagnostics
         bool driver = false, soldier = false, baseChoice = false;
         foreach (DialogueChoiceData choice in choices)
         {
-            driver |= choice.ChoiceLabel == "CartelLogistics.Driver";
-            soldier |= choice.ChoiceLabel == "CartelLogistics.Soldier";
+            driver |= choice.ChoiceLabel == WarehouseHiring.DriverChoice;
+            soldier |= choice.ChoiceLabel == WarehouseHiring.SoldierChoice;
             baseChoice |= choice.ChoiceLabel == "Packager";
         }
         return driver && soldier && baseChoice;

@@ -20,12 +20,12 @@ using Il2CppScheduleOne.Vehicles;
 namespace CartelLogistics {
 	internal static class DriverRoutes {
 		private const string BusinessLabelSeparator = " / ";
-		private const string DealerPrefix = "dealer:";
+		internal const string DealerPrefix = "dealer:";
 		private readonly record struct SceneKey(int Scene, string Save);
 		// Scene searches are expensive, so stop decisions use this cached catalogue.
 		// Roads are also tied to the active scene and save, so a scene or save change
 		// rebuilds the map instead of keeping references from the old one.
-		private sealed record RoadMap(SceneKey Key, float CapturedAt, Il2CppScheduleOne.Map.ParkingLot[] Parking, RoadAnchor[] Roads);
+		private sealed record RoadMap(SceneKey Key, float CapturedAt, ParkingLot[] Parking, RoadAnchor[] Roads);
 		private sealed record RoadAnchor(Vector3 Marker, Vector3 Road);
 		private sealed record StopCatalog(RoadMap Map, float CapturedAt, Dictionary<DriverStop, DriverStopOption> Stops);
 		private static RoadMap _map;
@@ -162,12 +162,12 @@ namespace CartelLogistics {
 		// as that node lies within maxDistance.
 		internal static bool TrySnapToVehicleGraph(Vector3 position, float maxDistance, out Vector3 road) {
 			road = default;
-			var path = Il2Cpp.AstarPath.active;
-			if (path == null) return false;
+			var pathfinder = Il2Cpp.AstarPath.active;
+			if (pathfinder == null) return false;
 			var mask = Il2CppPathfinding.GraphMask.FromGraphName("General Vehicle Graph");
 			// A zero mask selects no graph, so no node could be found.
 			if (mask == 0) return false;
-			var nearest = path.GetNearest(position, new Il2CppPathfinding.NNConstraint {
+			var nearest = pathfinder.GetNearest(position, new Il2CppPathfinding.NNConstraint {
 				graphMask = mask,
 				walkable = true,
 			});

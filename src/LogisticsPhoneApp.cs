@@ -81,11 +81,7 @@ namespace CartelLogistics
             });
             var diagnostics = Row("Test controls");
             _debugControls = diagnostics.gameObject;
-            Button(diagnostics, "Run checks", 180, () =>
-            {
-                var result = Diagnostics.Run();
-                Say(result.Summary);
-            });
+            Button(diagnostics, "Run checks", 180, () => Say(Diagnostics.Run().Summary));
             Button(diagnostics, "Test clipboard", 200, () => Say(Diagnostics.CheckClipboard()));
             // At build time, the row's visibility follows the saved setting. After that, the
             // toggle above keeps it in step.
@@ -290,18 +286,16 @@ namespace CartelLogistics
             // IconSprite calls this on every access, so the texture is built once and reused.
             if (_icon != null) return _icon;
             var texture = new Texture2D(48, 48, TextureFormat.RGBA32, false);
-            for (int x = 0; x < 48; x++)
-                for (int y = 0; y < 48; y++)
+            for (int y = 0; y < 48; y++)
+                for (int x = 0; x < 48; x++)
                 {
-                    bool phone = x >= 19 && x <= 33 && y >= 8 && y <= 28;
-                    bool package = y >= 28 && y <= 39 && x >= 17 && x <= 27;
-                    // Two filled discs of radius 4 (squared distance at most 16), centred at loop
-                    // coordinates (16, 15) and (16, 34).
-                    bool wheel = (y - 15) * (y - 15) + (x - 16) * (x - 16) <= 16
-                        || (y - 34) * (y - 34) + (x - 16) * (x - 16) <= 16;
-                    // Pixels are written as SetPixel(y, x), so the loop's x is the texture row and
-                    // y the column; the ranges above apply transposed.
-                    texture.SetPixel(y, x, phone || package || wheel ? Color.white : Accent);
+                    bool phone = y >= 19 && y <= 33 && x >= 8 && x <= 28;
+                    bool package = x >= 28 && x <= 39 && y >= 17 && y <= 27;
+                    // Two filled discs of radius 4 (squared distance at most 16), centred at
+                    // (15, 16) and (34, 16).
+                    bool wheel = (x - 15) * (x - 15) + (y - 16) * (y - 16) <= 16
+                        || (x - 34) * (x - 34) + (y - 16) * (y - 16) <= 16;
+                    texture.SetPixel(x, y, phone || package || wheel ? Color.white : Accent);
                 }
             texture.Apply();
             _icon = Sprite.Create(texture, new Rect(0, 0, 48, 48), new Vector2(.5f, .5f));

@@ -121,7 +121,7 @@ internal sealed class OperationsData
         // kind is neither dealer, storage nor laundry.
         if (endpoint == null) return null;
         if (endpoint.Kind == DestinationKind.Dealer)
-            return DriverRoutes.AvailableStops().FirstOrDefault(option => option.Stop.PropertyCode == "dealer:" + endpoint.Id)?.Stop;
+            return DriverRoutes.AvailableStops().FirstOrDefault(option => option.Stop.PropertyCode == DriverRoutes.DealerPrefix + endpoint.Id)?.Stop;
         var property = endpoint.Kind switch
         {
             DestinationKind.Storage => World.FindStash(endpoint.Id)?.Property,
