@@ -163,12 +163,12 @@ internal sealed class Incident
         if (!TryWalkable(center, 5f, out _entrance)
             && !TryWalkable(reachableEntrance, 5f, out _entrance)) return Array.Empty<Vector3>();
         // On an ambush the goons arrive from 13 units behind the van.
-        var van = Convoy?.Van == null ? reachableEntrance : center - Convoy.Van.transform.forward * 13f;
+        var arrival = Convoy?.Van == null ? reachableEntrance : center - Convoy.Van.transform.forward * 13f;
         if (Property != null
             && DriverRoutes.TrySnapToVehicleGraph(reachableEntrance, 18f, out var roadSide)
-            && Mathf.Abs(roadSide.y - reachableEntrance.y) < 1.5f) van = roadSide;
+            && Mathf.Abs(roadSide.y - reachableEntrance.y) < 1.5f) arrival = roadSide;
         var halo = _entrance;
-        foreach (var candidate in new[] { van, reachableEntrance })
+        foreach (var candidate in new[] { arrival, reachableEntrance })
         {
             if (TryWalkable(candidate, 4f, out var point) && CanWalk(point, _entrance)) { halo = point; break; }
         }

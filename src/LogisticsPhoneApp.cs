@@ -201,7 +201,7 @@ namespace CartelLogistics
             text.raycastTarget = false;
             // The label takes all spare row width, which pushes buttons and values to the right
             // edge.
-            var parameters = text.gameObject.AddComponent<LayoutElement>(); parameters.minWidth = 160; parameters.flexibleWidth = 1;
+            var layout = text.gameObject.AddComponent<LayoutElement>(); layout.minWidth = 160; layout.flexibleWidth = 1;
         }
 
         private static Text Button(Transform row, string value, int width, System.Action click)

@@ -21,7 +21,7 @@ sealed class Operations
     readonly AutoLaundering _laundering;
     readonly SoldierDuty _soldiers = new();
     readonly List<IncidentRaider> _raidBodies = [];
-    float _nextPoolCheck;
+    float _nextRaidCheck;
     Settings _settings;
     Action<string> _notify, _incidentText;
 
@@ -322,8 +322,8 @@ sealed class Operations
     void ScheduleRaid()
     {
         // The rest of this check runs at most every 6 seconds.
-        if (!_settings.Raids || World.Rank < _settings.MinimumRank || Incident != null || Time.time < _nextPoolCheck) return;
-        _nextPoolCheck = Time.time + 6f;
+        if (!_settings.Raids || World.Rank < _settings.MinimumRank || Incident != null || Time.time < _nextRaidCheck) return;
+        _nextRaidCheck = Time.time + 6f;
         var minute = World.Minute;
         // A NextRaidMinute of 0 or less means nothing is scheduled yet, so the first pass only
         // schedules a raid. While no property qualifies, the old minute stays and the check
